@@ -274,7 +274,7 @@ namespace InstallCertDisk
 		{
 			txtInfo.Text="";
 			createMailFolder();
-			searchCER(txtSource.Text,glFolder+"\\Kod",".cer");	
+			searchCER(txtSource.Text,Path.Combine(glFolder,"Kod"),".cer");	
 		}
 
 		private void btnPrivate_Click(object sender, System.EventArgs e)
@@ -364,7 +364,7 @@ namespace InstallCertDisk
 					try
 					{
 					
-						File.Copy(Path.Combine(txtSource.Text,sertifikat[0]),destFolder+"\\"+sertifikat[0],true);
+						File.Copy(Path.Combine(txtSource.Text,sertifikat[0]),Path.Combine(destFolder,sertifikat[0]),true);
 						txtInfo.Text+="Успешна инсталација на кодот за идентификација: "+sertifikat[0]+"\r\n";
 					}
 
@@ -443,17 +443,17 @@ namespace InstallCertDisk
 						// than 13 characters follow it, which stops the whole loop since the call
 						// sits outside the try.
 						string unMB= cert.SubjectName.Substring(ind+3,13);
-						if(!Directory.Exists(destFolder+"\\"+unMB+"\\"+"Kod"))
-							Directory.CreateDirectory(destFolder+"\\"+unMB+"\\"+"Kod");
+						if(!Directory.Exists(Path.Combine(destFolder,unMB,"Kod")))
+							Directory.CreateDirectory(Path.Combine(destFolder,unMB,"Kod"));
 						//instalacija
 						try
 						{
-							File.Copy(sertifikati[j],destFolder+"\\"+unMB+"\\"+"Kod"+"\\"+Path.GetFileName(sertifikati[j]),true);
+							File.Copy(sertifikati[j],Path.Combine(destFolder,unMB,"Kod",Path.GetFileName(sertifikati[j])),true);
 							// The password file is taken by the same index as the key, so this
 							// relies on the .pfx and .loz lists sorting into matching pairs; an
 							// extra or missing .loz file pairs a key with another key's password
 							// file.
-							File.Copy(lozinki[j],destFolder+"\\"+unMB+"\\"+"Kod"+"\\"+Path.GetFileName(lozinki[j]),true);
+							File.Copy(lozinki[j],Path.Combine(destFolder,unMB,"Kod",Path.GetFileName(lozinki[j])),true);
 							// Remove(0,3) drops the first three characters of the full path, e.g.
 							// "A:\key.pfx" shows as "key.pfx"; the failure messages drop four.
 							txtInfo.Text+="Успешна инсталација на приватниот клуч: "+sertifikati[j].Remove(0,3)+"\r\n";
@@ -491,15 +491,15 @@ namespace InstallCertDisk
 						cert.Load(sertifikati[0],sr.ReadLine(),CAPICOM.CAPICOM_KEY_STORAGE_FLAG.CAPICOM_KEY_STORAGE_DEFAULT,CAPICOM.CAPICOM_KEY_LOCATION.CAPICOM_CURRENT_USER_KEY);
 						int ind=cert.SubjectName.IndexOf("CN=");
 						string unMB= cert.SubjectName.Substring(ind+3,13);
-						if(!Directory.Exists(destFolder+"\\"+unMB+"\\"+"Kod"))
-							Directory.CreateDirectory(destFolder+"\\"+unMB+"\\"+"Kod");
+						if(!Directory.Exists(Path.Combine(destFolder,unMB,"Kod")))
+							Directory.CreateDirectory(Path.Combine(destFolder,unMB,"Kod"));
 						//instalacija
 						try
 						{
 							// With one key, the first .loz file found is used whatever its name,
 							// once a password file matching the key's name exists.
-							File.Copy(lozinki[0],destFolder+"\\"+unMB+"\\"+"Kod"+"\\"+Path.GetFileName(lozinki[0]),true);
-							File.Copy(sertifikati[0],destFolder+"\\"+unMB+"\\"+"Kod"+"\\"+Path.GetFileName(sertifikati[0]),true);
+							File.Copy(lozinki[0],Path.Combine(destFolder,unMB,"Kod",Path.GetFileName(lozinki[0])),true);
+							File.Copy(sertifikati[0],Path.Combine(destFolder,unMB,"Kod",Path.GetFileName(sertifikati[0])),true);
 							txtInfo.Text+="Успешна инсталација на приватниот клуч: "+sertifikati[0]+"\r\n";
 							txtInfo.Text+="Успешна инсталација на фајлот со лозинка: "+lozinki[0]+"\r\n";
 						}
@@ -528,10 +528,8 @@ namespace InstallCertDisk
 		{
 			if(!Directory.Exists(glFolder))
 				Directory.CreateDirectory(glFolder);
-			// This creates "kod" while callers use "Kod"; the Windows file system ignores case, so
-			// both name the same folder.
-			if(!Directory.Exists(glFolder+"\\"+"kod"))
-				Directory.CreateDirectory(glFolder+"\\"+"kod");
+			if(!Directory.Exists(Path.Combine(glFolder,"Kod")))
+				Directory.CreateDirectory(Path.Combine(glFolder,"Kod"));
 		}
 
 		private void btnAll_Click(object sender, System.EventArgs e)
@@ -540,7 +538,7 @@ namespace InstallCertDisk
 			createMailFolder();
 			// Both steps run one after the other; if searchCER shows the choice list, the private
 			// keys are still installed right away while the certificate waits for the user's pick.
-			searchCER(txtSource.Text,glFolder+"\\Kod",".cer");	
+			searchCER(txtSource.Text,Path.Combine(glFolder,"Kod"),".cer");	
 			instalirajPFX(txtSource.Text,glFolder,".pfx",".loz");
 		}
 
@@ -584,7 +582,7 @@ namespace InstallCertDisk
 					
 				// The copy reads from whatever txtSource holds now; the box was read-only while
 				// the list was up, so it matches the folder that was searched.
-				File.Copy(Path.Combine(txtSource.Text,imeSertifikat),glFolder+"\\Kod"+"\\"+imeSertifikat,true);
+				File.Copy(Path.Combine(txtSource.Text,imeSertifikat),Path.Combine(glFolder,"Kod",imeSertifikat),true);
 				txtInfo.Text+="Успешна инсталација на кодот за идентификација: "+imeSertifikat+"\r\n";
 			}
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
@@ -20,6 +21,7 @@ namespace InstallCertDisk.Tests
 		readonly string directory = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 		readonly Form1 form;
 		readonly List<string> Boxes = new List<string>();
+		readonly string Kod = Path.Combine("C:\\TORBEVO-prijavi", "Kod");
 
 		public Form1Tests()
 		{
@@ -39,6 +41,37 @@ namespace InstallCertDisk.Tests
 		T Field<T>(string name)
 		{
 			return (T)typeof(Form1).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+		}
+
+		string Info
+		{
+			get { return Field<TextBox>("txtInfo").Text; }
+		}
+
+		/// <summary>
+		/// Fills the source folder "A:" with the named files, from data/ where one stands there,
+		/// else holding their own name, and points the source box at it.
+		/// </summary>
+		void Source(params string[] names)
+		{
+			Directory.CreateDirectory("A:");
+			foreach (string name in names)
+			{
+				string data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name);
+				if (File.Exists(data))
+					File.Copy(data, Path.Combine("A:", name));
+				else
+					File.WriteAllText(Path.Combine("A:", name), name);
+			}
+			Field<TextBox>("txtSource").Text = "A:";
+		}
+
+		void AssertLocked(bool locked)
+		{
+			Assert.Equal(locked, Field<Panel>("panel1").Visible);
+			Assert.Equal(locked, Field<TextBox>("txtSource").ReadOnly);
+			foreach (string button in new string[] { "btnAll", "btnPrivate", "btnPublic", "btnExit", "btnBrowse" })
+				Assert.Equal(!locked, Field<Button>(button).Enabled);
 		}
 
 		void Click(string button)
@@ -77,6 +110,61 @@ namespace InstallCertDisk.Tests
 		{
 			Click("btnExit");
 			Assert.True(form.IsDisposed);
+		}
+
+		[Fact]
+		public void Browse_ClosedUnconfirmed_KeepsTheSource()
+		{
+			Click("btnBrowse");
+			Assert.Single(Boxes);
+			Assert.Equal("A:\\", Field<TextBox>("txtSource").Text);
+		}
+
+		[Fact]
+		public void PublicKey_CopiesTheOnlyCertificateIntoKod()
+		{
+			Source("petar.cer");
+			Click("btnPublic");
+			Assert.Empty(Boxes);
+			Assert.Equal("petar.cer", File.ReadAllText(Path.Combine(Kod, "petar.cer")));
+			Assert.Equal("Успешна инсталација на кодот за идентификација: petar.cer\r\n", Info);
+		}
+
+		[Fact]
+		public void PublicKey_WithSeveral_LocksTheFormRenamesTheInstalledAndCopiesTheChoice()
+		{
+			Directory.CreateDirectory(Kod);
+			File.WriteAllText(Path.Combine(Kod, "old.cer"), "old");
+			File.WriteAllText(Path.Combine(Kod, "old.cer.star"), "older");
+			Source("a.cer", "b.cer");
+			Click("btnPublic");
+			Assert.Contains("повеќе кодови", Assert.Single(Boxes));
+			AssertLocked(true);
+			Assert.False(File.Exists(Path.Combine(Kod, "old.cer")));
+			Assert.Equal("old", File.ReadAllText(Path.Combine(Kod, "old.cer.star")));
+
+			DataGrid grid = Field<DataGrid>("dataGrid1");
+			grid.CurrentCell = new DataGridCell(1, 0);
+			string chosen = grid[1, 0].ToString();
+			Click("btnIzbor");
+			AssertLocked(false);
+			Assert.Equal(new string[] { chosen }, Directory.GetFiles(Kod, "*.cer").Select(Path.GetFileName));
+			Assert.Equal(chosen, File.ReadAllText(Path.Combine(Kod, chosen)));
+			Assert.Contains("Успешна инсталација на кодот за идентификација: " + chosen, Info);
+		}
+
+		[Fact]
+		public void PublicKey_WarnsWithoutCertificates_AndErrsWithoutTheDiskette()
+		{
+			Source();
+			Click("btnPublic");
+			Assert.Contains("нема кодови", Assert.Single(Boxes));
+			Assert.Empty(Directory.GetFiles(Kod));
+
+			Field<TextBox>("txtSource").Text = "B:";
+			Click("btnPublic");
+			Assert.Contains("Ставете ја дискетата", Boxes[1]);
+			Assert.StartsWith("Немате дискета", Info);
 		}
 	}
 }
