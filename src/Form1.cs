@@ -449,21 +449,18 @@ namespace InstallCertDisk
 						try
 						{
 							File.Copy(sertifikati[j],Path.Combine(destFolder,unMB,"Kod",Path.GetFileName(sertifikati[j])),true);
-							// The password file is taken by the same index as the key, so this
-							// relies on the .pfx and .loz lists sorting into matching pairs; an
-							// extra or missing .loz file pairs a key with another key's password
-							// file.
-							File.Copy(lozinki[j],Path.Combine(destFolder,unMB,"Kod",Path.GetFileName(lozinki[j])),true);
+							File.Copy(sertifikati[j].Replace(ekstenzija,pasEkstenzija),Path.Combine(destFolder,unMB,"Kod",Path.GetFileName(sertifikati[j].Replace(ekstenzija,pasEkstenzija))),true);
 							// Remove(0,3) drops the first three characters of the full path, e.g.
-							// "A:\key.pfx" shows as "key.pfx"; the failure messages drop four.
+							// "A:\key.pfx" shows as "key.pfx".
 							txtInfo.Text+="Успешна инсталација на приватниот клуч: "+sertifikati[j].Remove(0,3)+"\r\n";
-							txtInfo.Text+="Успешна инсталација на фафјлот со лозинка: "+lozinki[j].Remove(0,3)+"\r\n";
+							txtInfo.Text+="Успешна инсталација на фафјлот со лозинка: "+sertifikati[j].Replace(ekstenzija,pasEkstenzija).Remove(0,3)+"\r\n";
 											
 						}
 						catch(Exception ex)
 						{
 							MessageBox.Show(this,"Лоша патека за копирање\t"+ex.ToString(),"SYTANOR",MessageBoxButtons.OK,MessageBoxIcon.Error);
-							txtInfo.Text+="Неуспешна инсталација на приватниот клуч: "+sertifikati[j].Remove(0,4)+"\r\n";
+							txtInfo.Text+="Неуспешна инсталација на приватниот клуч: "+sertifikati[j].Remove(0,3)+"\r\n";
+							imeInst--;
 						}
 						finally
 						{
@@ -473,15 +470,14 @@ namespace InstallCertDisk
 					else
 					{
 						MessageBox.Show(this,"На дискетата не постои фајлот"+sertifikati[j].Replace(ekstenzija,pasEkstenzija)+", потребен за лозинката за приватниот клуч "+sertifikati[j]+"! Овој приватен клуч нема да биде инсталиран.","SYTANOR",MessageBoxButtons.OK,MessageBoxIcon.Error);
-						txtInfo.Text+="Неуспешна инсталација на приватниот клуч: "+sertifikati[j].Remove(0,4)+"\r\n";
+						txtInfo.Text+="Неуспешна инсталација на приватниот клуч: "+sertifikati[j].Remove(0,3)+"\r\n";
 						imeInst--;
 
 					}
 				}
 
 				// The total counts every key tried, since i ends at the last index; imeInst starts
-				// at that count and drops only for keys without a password file, so a failed copy
-				// is still reported as installed.
+				// at that count and drops for each key without a password file or whose copy failed.
 				txtInfo.Text=txtInfo.Text+"Успешна беа инсталирани "+imeInst.ToString()+" од вкупно "+(i+1).ToString()+" Клучеви\r\n";
 			}
 			else
@@ -496,17 +492,15 @@ namespace InstallCertDisk
 						//instalacija
 						try
 						{
-							// With one key, the first .loz file found is used whatever its name,
-							// once a password file matching the key's name exists.
-							File.Copy(lozinki[0],Path.Combine(destFolder,unMB,"Kod",Path.GetFileName(lozinki[0])),true);
+							File.Copy(sertifikati[0].Replace(ekstenzija,pasEkstenzija),Path.Combine(destFolder,unMB,"Kod",Path.GetFileName(sertifikati[0].Replace(ekstenzija,pasEkstenzija))),true);
 							File.Copy(sertifikati[0],Path.Combine(destFolder,unMB,"Kod",Path.GetFileName(sertifikati[0])),true);
 							txtInfo.Text+="Успешна инсталација на приватниот клуч: "+sertifikati[0]+"\r\n";
-							txtInfo.Text+="Успешна инсталација на фајлот со лозинка: "+lozinki[0]+"\r\n";
+							txtInfo.Text+="Успешна инсталација на фајлот со лозинка: "+sertifikati[0].Replace(ekstenzija,pasEkstenzija)+"\r\n";
 						}
 						catch(Exception ex)
 						{
 							MessageBox.Show(this,"Лоша патека за копирање\t"+ex.ToString(),"SYTANOR",MessageBoxButtons.OK,MessageBoxIcon.Error);
-							txtInfo.Text+="Неуспешна инсталација на приватниот клуч: "+sertifikati[0].Remove(0,4)+"\r\n";
+							txtInfo.Text+="Неуспешна инсталација на приватниот клуч: "+sertifikati[0].Remove(0,3)+"\r\n";
 						}
 						finally
 						{
@@ -516,7 +510,7 @@ namespace InstallCertDisk
 					else
 					{
 						MessageBox.Show(this,"На дискетата не постои фајлот"+sertifikati[0].Replace(ekstenzija,pasEkstenzija)+", потребен за лозинката за приватниот клуч "+sertifikati[0]+"! Овој приватен клуч нема да биде инсталиран.","SYTANOR",MessageBoxButtons.OK,MessageBoxIcon.Error);
-						txtInfo.Text="Неуспешна инсталација на приватниот клуч: "+sertifikati[0].Remove(0,4)+"\r\n";	
+						txtInfo.Text="Неуспешна инсталација на приватниот клуч: "+sertifikati[0].Remove(0,3)+"\r\n";	
 					}
 				
 		

@@ -74,6 +74,14 @@ namespace InstallCertDisk.Tests
 				Assert.Equal(!locked, Field<Button>(button).Enabled);
 		}
 
+		void AssertHolds(string id, params string[] names)
+		{
+			string folder = Path.Combine("C:\\TORBEVO-prijavi", id, "Kod");
+			Assert.Equal(names, Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(name => name));
+			foreach (string name in names)
+				Assert.Equal(File.ReadAllBytes(Path.Combine("A:", name)), File.ReadAllBytes(Path.Combine(folder, name)));
+		}
+
 		void Click(string button)
 		{
 			Timer timer = new Timer();
@@ -165,6 +173,76 @@ namespace InstallCertDisk.Tests
 			Click("btnPublic");
 			Assert.Contains("Ставете ја дискетата", Boxes[1]);
 			Assert.StartsWith("Немате дискета", Info);
+		}
+
+		[Fact]
+		public void PrivateKey_InstallsTheOnlyKeyBesideItsOwnPasswordFile()
+		{
+			Source("a.pfx", "a.loz", "b.loz");
+			Click("btnPrivate");
+			Assert.Empty(Boxes);
+			AssertHolds("1234567890123", "a.loz", "a.pfx");
+			Assert.Equal("Успешна инсталација на приватниот клуч: A:/a.pfx\r\nУспешна инсталација на фајлот со лозинка: A:/a.loz\r\n", Info);
+		}
+
+		[Fact]
+		public void PrivateKey_InstallsEachKeyBesideItsOwnPasswordFile()
+		{
+			Source("a.pfx", "a.loz", "b.pfx", "b.loz");
+			Click("btnPrivate");
+			Assert.Contains("Сите ке бидат инсталирани", Assert.Single(Boxes));
+			AssertHolds("1234567890123", "a.loz", "a.pfx");
+			AssertHolds("9876543210987", "b.loz", "b.pfx");
+			Assert.Contains("Успешна инсталација на фафјлот со лозинка: b.loz\r\n", Info);
+			Assert.EndsWith("Успешна беа инсталирани 2 од вкупно 2 Клучеви\r\n", Info);
+		}
+
+		[Fact]
+		public void PrivateKey_WithoutItsPasswordFile_IsNamedWholeAndLeftOut()
+		{
+			Source("a.pfx", "a.loz", "b.pfx");
+			Click("btnPrivate");
+			Assert.Contains("A:/b.loz", Boxes[1]);
+			Assert.False(Directory.Exists(Path.Combine("C:\\TORBEVO-prijavi", "9876543210987")));
+			AssertHolds("1234567890123", "a.loz", "a.pfx");
+			Assert.Contains("Неуспешна инсталација на приватниот клуч: b.pfx\r\n", Info);
+			Assert.EndsWith("Успешна беа инсталирани 1 од вкупно 2 Клучеви\r\n", Info);
+		}
+
+		[Fact]
+		public void PrivateKey_WhoseCopyFails_IsLeftOutOfTheTotal()
+		{
+			// Mono copies onto a folder by copying into it, so the folder holds one of the same name.
+			Directory.CreateDirectory(Path.Combine("C:\\TORBEVO-prijavi", "9876543210987", "Kod", "b.pfx", "b.pfx"));
+			Source("a.pfx", "a.loz", "b.pfx", "b.loz");
+			Click("btnPrivate");
+			Assert.Contains("Лоша патека за копирање", Boxes[1]);
+			Assert.Contains("Неуспешна инсталација на приватниот клуч: b.pfx\r\n", Info);
+			Assert.EndsWith("Успешна беа инсталирани 1 од вкупно 2 Клучеви\r\n", Info);
+		}
+
+		[Fact]
+		public void PrivateKey_WarnsWithoutKeys_AndErrsWithoutTheDiskette()
+		{
+			Source("a.loz");
+			Click("btnPrivate");
+			Assert.Contains("нема кодови", Assert.Single(Boxes));
+			Assert.Equal("На дискетата немате приватни клучеви!\r\n", Info);
+
+			Field<TextBox>("txtSource").Text = "B:";
+			Click("btnPrivate");
+			Assert.Contains("Ставете ја дискетата", Boxes[1]);
+			Assert.Equal("Немате дискета\r\n", Info);
+		}
+
+		[Fact]
+		public void InstallAll_InstallsTheCertificateAndTheKey()
+		{
+			Source("petar.cer", "a.pfx", "a.loz");
+			Click("btnAll");
+			Assert.Empty(Boxes);
+			Assert.True(File.Exists(Path.Combine(Kod, "petar.cer")));
+			AssertHolds("1234567890123", "a.loz", "a.pfx");
 		}
 	}
 }
