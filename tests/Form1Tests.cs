@@ -13,15 +13,15 @@ namespace InstallCertDisk.Tests
 	/// <summary>
 	/// Drives Form1 through its own buttons, in a temporary working directory, where glFolder
 	/// "C:\TORBEVO-prijavi" is a folder of that name. Message boxes and dialogs are closed by a
-	/// timer and their texts kept in Boxes.
+	/// timer and their texts kept in boxes.
 	/// </summary>
 	public class Form1Tests : IDisposable
 	{
 		readonly string oldDirectory = Environment.CurrentDirectory;
 		readonly string directory = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 		readonly Form1 form;
-		readonly List<string> Boxes = new List<string>();
-		readonly string Kod = Path.Combine("C:\\TORBEVO-prijavi", "Kod");
+		readonly List<string> boxes = new List<string>();
+		readonly string kod = Path.Combine("C:\\TORBEVO-prijavi", "Kod");
 
 		public Form1Tests()
 		{
@@ -92,7 +92,7 @@ namespace InstallCertDisk.Tests
 					if (open != form)
 					{
 						FieldInfo text = open.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-						Boxes.Add(text == null ? open.GetType().Name : (string)text.GetValue(open));
+						boxes.Add(text == null ? open.GetType().Name : (string)text.GetValue(open));
 						open.Close();
 						return;
 					}
@@ -124,7 +124,7 @@ namespace InstallCertDisk.Tests
 		public void Browse_ClosedUnconfirmed_KeepsTheSource()
 		{
 			Click("btnBrowse");
-			Assert.Single(Boxes);
+			Assert.Single(boxes);
 			Assert.Equal("A:\\", Field<TextBox>("txtSource").Text);
 		}
 
@@ -133,31 +133,31 @@ namespace InstallCertDisk.Tests
 		{
 			Source("petar.cer");
 			Click("btnPublic");
-			Assert.Empty(Boxes);
-			Assert.Equal("petar.cer", File.ReadAllText(Path.Combine(Kod, "petar.cer")));
+			Assert.Empty(boxes);
+			Assert.Equal("petar.cer", File.ReadAllText(Path.Combine(kod, "petar.cer")));
 			Assert.Equal("Успешна инсталација на кодот за идентификација: petar.cer\r\n", Info);
 		}
 
 		[Fact]
 		public void PublicKey_WithSeveral_LocksTheFormRenamesTheInstalledAndCopiesTheChoice()
 		{
-			Directory.CreateDirectory(Kod);
-			File.WriteAllText(Path.Combine(Kod, "old.cer"), "old");
-			File.WriteAllText(Path.Combine(Kod, "old.cer.star"), "older");
+			Directory.CreateDirectory(kod);
+			File.WriteAllText(Path.Combine(kod, "old.cer"), "old");
+			File.WriteAllText(Path.Combine(kod, "old.cer.star"), "older");
 			Source("a.cer", "b.cer");
 			Click("btnPublic");
-			Assert.Contains("повеќе кодови", Assert.Single(Boxes));
+			Assert.Contains("повеќе кодови", Assert.Single(boxes));
 			AssertLocked(true);
-			Assert.False(File.Exists(Path.Combine(Kod, "old.cer")));
-			Assert.Equal("old", File.ReadAllText(Path.Combine(Kod, "old.cer.star")));
+			Assert.False(File.Exists(Path.Combine(kod, "old.cer")));
+			Assert.Equal("old", File.ReadAllText(Path.Combine(kod, "old.cer.star")));
 
 			DataGrid grid = Field<DataGrid>("dataGrid1");
 			grid.CurrentCell = new DataGridCell(1, 0);
 			string chosen = grid[1, 0].ToString();
 			Click("btnIzbor");
 			AssertLocked(false);
-			Assert.Equal(new string[] { chosen }, Directory.GetFiles(Kod, "*.cer").Select(Path.GetFileName));
-			Assert.Equal(chosen, File.ReadAllText(Path.Combine(Kod, chosen)));
+			Assert.Equal(new string[] { chosen }, Directory.GetFiles(kod, "*.cer").Select(Path.GetFileName));
+			Assert.Equal(chosen, File.ReadAllText(Path.Combine(kod, chosen)));
 			Assert.Contains("Успешна инсталација на кодот за идентификација: " + chosen, Info);
 		}
 
@@ -166,12 +166,12 @@ namespace InstallCertDisk.Tests
 		{
 			Source();
 			Click("btnPublic");
-			Assert.Contains("нема кодови", Assert.Single(Boxes));
-			Assert.Empty(Directory.GetFiles(Kod));
+			Assert.Contains("нема кодови", Assert.Single(boxes));
+			Assert.Empty(Directory.GetFiles(kod));
 
 			Field<TextBox>("txtSource").Text = "B:";
 			Click("btnPublic");
-			Assert.Contains("Ставете ја дискетата", Boxes[1]);
+			Assert.Contains("Ставете ја дискетата", boxes[1]);
 			Assert.StartsWith("Немате дискета", Info);
 		}
 
@@ -180,7 +180,7 @@ namespace InstallCertDisk.Tests
 		{
 			Source("a.pfx", "a.loz", "b.loz");
 			Click("btnPrivate");
-			Assert.Empty(Boxes);
+			Assert.Empty(boxes);
 			AssertHolds("1234567890123", "a.loz", "a.pfx");
 			Assert.Equal("Успешна инсталација на приватниот клуч: A:/a.pfx\r\nУспешна инсталација на фајлот со лозинка: A:/a.loz\r\n", Info);
 		}
@@ -190,7 +190,7 @@ namespace InstallCertDisk.Tests
 		{
 			Source("a.pfx", "a.loz", "b.pfx", "b.loz");
 			Click("btnPrivate");
-			Assert.Contains("Сите ке бидат инсталирани", Assert.Single(Boxes));
+			Assert.Contains("Сите ке бидат инсталирани", Assert.Single(boxes));
 			AssertHolds("1234567890123", "a.loz", "a.pfx");
 			AssertHolds("9876543210987", "b.loz", "b.pfx");
 			Assert.Contains("Успешна инсталација на фафјлот со лозинка: b.loz\r\n", Info);
@@ -202,7 +202,7 @@ namespace InstallCertDisk.Tests
 		{
 			Source("a.pfx", "a.loz", "b.pfx");
 			Click("btnPrivate");
-			Assert.Contains("A:/b.loz", Boxes[1]);
+			Assert.Contains("A:/b.loz", boxes[1]);
 			Assert.False(Directory.Exists(Path.Combine("C:\\TORBEVO-prijavi", "9876543210987")));
 			AssertHolds("1234567890123", "a.loz", "a.pfx");
 			Assert.Contains("Неуспешна инсталација на приватниот клуч: b.pfx\r\n", Info);
@@ -216,7 +216,7 @@ namespace InstallCertDisk.Tests
 			Directory.CreateDirectory(Path.Combine("C:\\TORBEVO-prijavi", "9876543210987", "Kod", "b.pfx", "b.pfx"));
 			Source("a.pfx", "a.loz", "b.pfx", "b.loz");
 			Click("btnPrivate");
-			Assert.Contains("Лоша патека за копирање", Boxes[1]);
+			Assert.Contains("Лоша патека за копирање", boxes[1]);
 			Assert.Contains("Неуспешна инсталација на приватниот клуч: b.pfx\r\n", Info);
 			Assert.EndsWith("Успешна беа инсталирани 1 од вкупно 2 Клучеви\r\n", Info);
 		}
@@ -226,12 +226,12 @@ namespace InstallCertDisk.Tests
 		{
 			Source("a.loz");
 			Click("btnPrivate");
-			Assert.Contains("нема кодови", Assert.Single(Boxes));
+			Assert.Contains("нема кодови", Assert.Single(boxes));
 			Assert.Equal("На дискетата немате приватни клучеви!\r\n", Info);
 
 			Field<TextBox>("txtSource").Text = "B:";
 			Click("btnPrivate");
-			Assert.Contains("Ставете ја дискетата", Boxes[1]);
+			Assert.Contains("Ставете ја дискетата", boxes[1]);
 			Assert.Equal("Немате дискета\r\n", Info);
 		}
 
@@ -240,8 +240,8 @@ namespace InstallCertDisk.Tests
 		{
 			Source("petar.cer", "a.pfx", "a.loz");
 			Click("btnAll");
-			Assert.Empty(Boxes);
-			Assert.True(File.Exists(Path.Combine(Kod, "petar.cer")));
+			Assert.Empty(boxes);
+			Assert.True(File.Exists(Path.Combine(kod, "petar.cer")));
 			AssertHolds("1234567890123", "a.loz", "a.pfx");
 		}
 	}
