@@ -292,10 +292,10 @@ namespace InstallCertDisk
 		/// </summary>
 		private void searchCER( string sourceFolder, string destFolder, string ekstenzija)
 		{
-			DirectoryInfo di = new DirectoryInfo(sourceFolder);
 			int i=0;
 			try
 			{
+				DirectoryInfo di = new DirectoryInfo(sourceFolder);
 				this.fiSertifikati = di.GetFiles("*"+ekstenzija);
 			}
 			catch(Exception exc)
@@ -428,32 +428,29 @@ namespace InstallCertDisk
 				{
 					i=j;
 					imeInst++;
-					// The password file is found by replacing the extension text anywhere in the
-					// path, so a folder name containing ".pfx" is rewritten too.
-					if(File.Exists(sertifikati[j].Replace(ekstenzija,pasEkstenzija)))
+					if(File.Exists(Path.ChangeExtension(sertifikati[j],pasEkstenzija)))
 					{
 						
-						StreamReader sr=new StreamReader(sertifikati[j].Replace(ekstenzija,pasEkstenzija),System.Text.Encoding.GetEncoding(1251));
-						// Loading the key with its password is what yields the subject name for
-						// the folder; a wrong password throws here, before any file is copied.
-						cert.Load(sertifikati[j],sr.ReadLine(),CAPICOM.CAPICOM_KEY_STORAGE_FLAG.CAPICOM_KEY_STORAGE_DEFAULT,CAPICOM.CAPICOM_KEY_LOCATION.CAPICOM_CURRENT_USER_KEY);
-						int ind=cert.SubjectName.IndexOf("CN=");
-						// The holder's ID is read as the 13 characters right after the first "CN="
-						// in the subject name; this throws if the subject has no "CN=" or fewer
-						// than 13 characters follow it, which stops the whole loop since the call
-						// sits outside the try.
-						string unMB= cert.SubjectName.Substring(ind+3,13);
-						if(!Directory.Exists(Path.Combine(destFolder,unMB,"Kod")))
-							Directory.CreateDirectory(Path.Combine(destFolder,unMB,"Kod"));
-						//instalacija
+						StreamReader sr=new StreamReader(Path.ChangeExtension(sertifikati[j],pasEkstenzija),System.Text.Encoding.GetEncoding(1251));
 						try
 						{
+							// Loading the key with its password is what yields the subject name for
+							// the folder; a wrong password throws here, before any file is copied.
+							cert.Load(sertifikati[j],sr.ReadLine(),CAPICOM.CAPICOM_KEY_STORAGE_FLAG.CAPICOM_KEY_STORAGE_DEFAULT,CAPICOM.CAPICOM_KEY_LOCATION.CAPICOM_CURRENT_USER_KEY);
+							int ind=cert.SubjectName.IndexOf("CN=");
+							// The holder's ID is read as the 13 characters right after the first "CN="
+							// in the subject name; this throws if the subject has no "CN=" or fewer
+							// than 13 characters follow it, and the key is then counted as failed.
+							string unMB= cert.SubjectName.Substring(ind+3,13);
+							if(!Directory.Exists(Path.Combine(destFolder,unMB,"Kod")))
+								Directory.CreateDirectory(Path.Combine(destFolder,unMB,"Kod"));
+							//instalacija
 							File.Copy(sertifikati[j],Path.Combine(destFolder,unMB,"Kod",Path.GetFileName(sertifikati[j])),true);
-							File.Copy(sertifikati[j].Replace(ekstenzija,pasEkstenzija),Path.Combine(destFolder,unMB,"Kod",Path.GetFileName(sertifikati[j].Replace(ekstenzija,pasEkstenzija))),true);
+							File.Copy(Path.ChangeExtension(sertifikati[j],pasEkstenzija),Path.Combine(destFolder,unMB,"Kod",Path.GetFileName(Path.ChangeExtension(sertifikati[j],pasEkstenzija))),true);
 							// Remove(0,3) drops the first three characters of the full path, e.g.
 							// "A:\key.pfx" shows as "key.pfx".
 							txtInfo.Text+="Успешна инсталација на приватниот клуч: "+sertifikati[j].Remove(0,3)+"\r\n";
-							txtInfo.Text+="Успешна инсталација на фафјлот со лозинка: "+sertifikati[j].Replace(ekstenzija,pasEkstenzija).Remove(0,3)+"\r\n";
+							txtInfo.Text+="Успешна инсталација на фафјлот со лозинка: "+Path.ChangeExtension(sertifikati[j],pasEkstenzija).Remove(0,3)+"\r\n";
 											
 						}
 						catch(Exception ex)
@@ -469,7 +466,7 @@ namespace InstallCertDisk
 					}
 					else
 					{
-						MessageBox.Show(this,"На дискетата не постои фајлот"+sertifikati[j].Replace(ekstenzija,pasEkstenzija)+", потребен за лозинката за приватниот клуч "+sertifikati[j]+"! Овој приватен клуч нема да биде инсталиран.","SYTANOR",MessageBoxButtons.OK,MessageBoxIcon.Error);
+						MessageBox.Show(this,"На дискетата не постои фајлот"+Path.ChangeExtension(sertifikati[j],pasEkstenzija)+", потребен за лозинката за приватниот клуч "+sertifikati[j]+"! Овој приватен клуч нема да биде инсталиран.","SYTANOR",MessageBoxButtons.OK,MessageBoxIcon.Error);
 						txtInfo.Text+="Неуспешна инсталација на приватниот клуч: "+sertifikati[j].Remove(0,3)+"\r\n";
 						imeInst--;
 
@@ -477,25 +474,25 @@ namespace InstallCertDisk
 				}
 
 				// The total counts every key tried, since i ends at the last index; imeInst starts
-				// at that count and drops for each key without a password file or whose copy failed.
+				// at that count and drops for each key without a password file or whose load or copy failed.
 				txtInfo.Text=txtInfo.Text+"Успешна беа инсталирани "+imeInst.ToString()+" од вкупно "+(i+1).ToString()+" Клучеви\r\n";
 			}
 			else
- 				if(File.Exists(sertifikati[0].Replace(ekstenzija,pasEkstenzija)))
+ 				if(File.Exists(Path.ChangeExtension(sertifikati[0],pasEkstenzija)))
 					{
-						StreamReader sr=new StreamReader(sertifikati[0].Replace(ekstenzija,pasEkstenzija),System.Text.Encoding.GetEncoding(1251));
-						cert.Load(sertifikati[0],sr.ReadLine(),CAPICOM.CAPICOM_KEY_STORAGE_FLAG.CAPICOM_KEY_STORAGE_DEFAULT,CAPICOM.CAPICOM_KEY_LOCATION.CAPICOM_CURRENT_USER_KEY);
-						int ind=cert.SubjectName.IndexOf("CN=");
-						string unMB= cert.SubjectName.Substring(ind+3,13);
-						if(!Directory.Exists(Path.Combine(destFolder,unMB,"Kod")))
-							Directory.CreateDirectory(Path.Combine(destFolder,unMB,"Kod"));
-						//instalacija
+						StreamReader sr=new StreamReader(Path.ChangeExtension(sertifikati[0],pasEkstenzija),System.Text.Encoding.GetEncoding(1251));
 						try
 						{
-							File.Copy(sertifikati[0].Replace(ekstenzija,pasEkstenzija),Path.Combine(destFolder,unMB,"Kod",Path.GetFileName(sertifikati[0].Replace(ekstenzija,pasEkstenzija))),true);
+							cert.Load(sertifikati[0],sr.ReadLine(),CAPICOM.CAPICOM_KEY_STORAGE_FLAG.CAPICOM_KEY_STORAGE_DEFAULT,CAPICOM.CAPICOM_KEY_LOCATION.CAPICOM_CURRENT_USER_KEY);
+							int ind=cert.SubjectName.IndexOf("CN=");
+							string unMB= cert.SubjectName.Substring(ind+3,13);
+							if(!Directory.Exists(Path.Combine(destFolder,unMB,"Kod")))
+								Directory.CreateDirectory(Path.Combine(destFolder,unMB,"Kod"));
+							//instalacija
+							File.Copy(Path.ChangeExtension(sertifikati[0],pasEkstenzija),Path.Combine(destFolder,unMB,"Kod",Path.GetFileName(Path.ChangeExtension(sertifikati[0],pasEkstenzija))),true);
 							File.Copy(sertifikati[0],Path.Combine(destFolder,unMB,"Kod",Path.GetFileName(sertifikati[0])),true);
 							txtInfo.Text+="Успешна инсталација на приватниот клуч: "+sertifikati[0]+"\r\n";
-							txtInfo.Text+="Успешна инсталација на фајлот со лозинка: "+sertifikati[0].Replace(ekstenzija,pasEkstenzija)+"\r\n";
+							txtInfo.Text+="Успешна инсталација на фајлот со лозинка: "+Path.ChangeExtension(sertifikati[0],pasEkstenzija)+"\r\n";
 						}
 						catch(Exception ex)
 						{
@@ -509,7 +506,7 @@ namespace InstallCertDisk
 					}
 					else
 					{
-						MessageBox.Show(this,"На дискетата не постои фајлот"+sertifikati[0].Replace(ekstenzija,pasEkstenzija)+", потребен за лозинката за приватниот клуч "+sertifikati[0]+"! Овој приватен клуч нема да биде инсталиран.","SYTANOR",MessageBoxButtons.OK,MessageBoxIcon.Error);
+						MessageBox.Show(this,"На дискетата не постои фајлот"+Path.ChangeExtension(sertifikati[0],pasEkstenzija)+", потребен за лозинката за приватниот клуч "+sertifikati[0]+"! Овој приватен клуч нема да биде инсталиран.","SYTANOR",MessageBoxButtons.OK,MessageBoxIcon.Error);
 						txtInfo.Text="Неуспешна инсталација на приватниот клуч: "+sertifikati[0].Remove(0,3)+"\r\n";	
 					}
 				

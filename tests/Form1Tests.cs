@@ -222,6 +222,19 @@ namespace InstallCertDisk.Tests
 		}
 
 		[Fact]
+		public void PrivateKey_WithAWrongPassword_IsLeftOutAndTheRestInstalled()
+		{
+			Source("a.pfx", "b.pfx", "b.loz");
+			File.Copy(Path.Combine("A:", "b.loz"), Path.Combine("A:", "a.loz"));
+			Click("btnPrivate");
+			Assert.Contains("Лоша патека за копирање", boxes[1]);
+			Assert.False(Directory.Exists(Path.Combine("C:\\TORBEVO-prijavi", "1234567890123")));
+			AssertHolds("9876543210987", "b.loz", "b.pfx");
+			Assert.Contains("Неуспешна инсталација на приватниот клуч: a.pfx\r\n", Info);
+			Assert.EndsWith("Успешна беа инсталирани 1 од вкупно 2 Клучеви\r\n", Info);
+		}
+
+		[Fact]
 		public void PrivateKey_WarnsWithoutKeys_AndErrsWithoutTheDiskette()
 		{
 			Source("a.loz");
