@@ -423,10 +423,8 @@ namespace InstallCertDisk
 				MessageBox.Show(this,"На дискетата постојат повеќе кодови за идентификација! Сите ке бидат инсталирани","SYTANOR",MessageBoxButtons.OK,MessageBoxIcon.Warning);
 				txtInfo.Text+="\r\nНа дискетата има повеќе приватни клучеви, сите ќе бидат инсталирани\r\n";
 				int imeInst=0;
-				int i=0;
 				for(int j=0;j<sertifikati.Length;j++)
 				{
-					i=j;
 					imeInst++;
 					if(File.Exists(Path.ChangeExtension(sertifikati[j],pasEkstenzija)))
 					{
@@ -473,9 +471,9 @@ namespace InstallCertDisk
 					}
 				}
 
-				// The total counts every key tried, since i ends at the last index; imeInst starts
-				// at that count and drops for each key without a password file or whose load or copy failed.
-				txtInfo.Text=txtInfo.Text+"Успешна беа инсталирани "+imeInst.ToString()+" од вкупно "+(i+1).ToString()+" Клучеви\r\n";
+				// The total counts every key tried; imeInst starts at that count and drops for each
+				// key without a password file or whose load or copy failed.
+				txtInfo.Text=txtInfo.Text+"Успешна беа инсталирани "+imeInst.ToString()+" од вкупно "+sertifikati.Length.ToString()+" Клучеви\r\n";
 			}
 			else
  				if(File.Exists(Path.ChangeExtension(sertifikati[0],pasEkstenzija)))
