@@ -422,10 +422,10 @@ namespace InstallCertDisk
 			
 				MessageBox.Show(this,"На дискетата постојат повеќе кодови за идентификација! Сите ке бидат инсталирани","SYTANOR",MessageBoxButtons.OK,MessageBoxIcon.Warning);
 				txtInfo.Text+="\r\nНа дискетата има повеќе приватни клучеви, сите ќе бидат инсталирани\r\n";
-				int imeInst=0;
+				int brojInstalirani=0;
 				for(int j=0;j<sertifikati.Length;j++)
 				{
-					imeInst++;
+					brojInstalirani++;
 					if(File.Exists(Path.ChangeExtension(sertifikati[j],pasEkstenzija)))
 					{
 						
@@ -455,7 +455,7 @@ namespace InstallCertDisk
 						{
 							MessageBox.Show(this,"Лоша патека за копирање\t"+ex.ToString(),"SYTANOR",MessageBoxButtons.OK,MessageBoxIcon.Error);
 							txtInfo.Text+="Неуспешна инсталација на приватниот клуч: "+sertifikati[j].Remove(0,3)+"\r\n";
-							imeInst--;
+							brojInstalirani--;
 						}
 						finally
 						{
@@ -466,14 +466,14 @@ namespace InstallCertDisk
 					{
 						MessageBox.Show(this,"На дискетата не постои фајлот"+Path.ChangeExtension(sertifikati[j],pasEkstenzija)+", потребен за лозинката за приватниот клуч "+sertifikati[j]+"! Овој приватен клуч нема да биде инсталиран.","SYTANOR",MessageBoxButtons.OK,MessageBoxIcon.Error);
 						txtInfo.Text+="Неуспешна инсталација на приватниот клуч: "+sertifikati[j].Remove(0,3)+"\r\n";
-						imeInst--;
+						brojInstalirani--;
 
 					}
 				}
 
-				// The total counts every key tried; imeInst starts at that count and drops for each
-				// key without a password file or whose load or copy failed.
-				txtInfo.Text=txtInfo.Text+"Успешна беа инсталирани "+imeInst.ToString()+" од вкупно "+sertifikati.Length.ToString()+" Клучеви\r\n";
+				// The total counts every key tried; brojInstalirani starts at that count and drops
+				// for each key without a password file or whose load or copy failed.
+				txtInfo.Text=txtInfo.Text+"Успешна беа инсталирани "+brojInstalirani.ToString()+" од вкупно "+sertifikati.Length.ToString()+" Клучеви\r\n";
 			}
 			else
  				if(File.Exists(Path.ChangeExtension(sertifikati[0],pasEkstenzija)))
